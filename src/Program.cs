@@ -291,10 +291,10 @@ namespace Cs16WindowSizer {
             int style = GetWindowLong(handle, GWL_STYLE);
             style &= ~WS_THICKFRAME;
             style &= ~WS_MAXIMIZEBOX;
-            SetWindowLong(handle, GWL_STYLE, style);
+            bool ok = SetWindowLong(handle, GWL_STYLE, style) != 0;
 
             // применяем изменения стиля
-            SetWindowPos(handle, IntPtr.Zero, 0, 0, 0, 0,
+            ok &= SetWindowPos(handle, IntPtr.Zero, 0, 0, 0, 0,
                 SWP_NOMOVE | SWP_NOSIZE | SWP_NOZORDER | SWP_FRAMECHANGED | SWP_NOACTIVATE);
 
             // задаём итоговый размер
@@ -302,9 +302,13 @@ namespace Cs16WindowSizer {
             int h = (int)_height.Value;
             RECT rect;
             GetWindowRect(handle, out rect);
-            SetWindowPos(handle, IntPtr.Zero, rect.Left, rect.Top, w, h, SWP_NOZORDER | SWP_NOACTIVATE | SWP_FRAMECHANGED);
+            ok &= SetWindowPos(handle, IntPtr.Zero, rect.Left, rect.Top, w, h, SWP_NOZORDER | SWP_NOACTIVATE | SWP_FRAMECHANGED);
 
-            SetStatus("Ограничения сняты, окно " + w + "×" + h, false);
+            if (ok) {
+                SetStatus("Ограничения сняты, окно " + w + "×" + h, false);
+            } else {
+                SetStatus("Не получилось снять ограничения окна", true);
+            }
         }
 
         private void RestoreFrame() {
@@ -317,12 +321,16 @@ namespace Cs16WindowSizer {
             int style = GetWindowLong(handle, GWL_STYLE);
             style |= WS_THICKFRAME;
             style |= WS_MAXIMIZEBOX;
-            SetWindowLong(handle, GWL_STYLE, style);
+            bool ok = SetWindowLong(handle, GWL_STYLE, style) != 0;
 
-            SetWindowPos(handle, IntPtr.Zero, 0, 0, 0, 0,
+            ok &= SetWindowPos(handle, IntPtr.Zero, 0, 0, 0, 0,
                 SWP_NOMOVE | SWP_NOSIZE | SWP_NOZORDER | SWP_FRAMECHANGED | SWP_NOACTIVATE);
 
-            SetStatus("Обычная рамка возвращена", false);
+            if (ok) {
+                SetStatus("Обычная рамка возвращена", false);
+            } else {
+                SetStatus("Не получилось вернуть обычную рамку", true);
+            }
         }
 
         private sealed class WindowItem {
